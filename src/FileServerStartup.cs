@@ -1,0 +1,56 @@
+using log4net;
+using Microsoft.Owin.FileSystems;
+using Microsoft.Owin.StaticFiles;
+using Owin;
+using System;
+using System.IO;
+
+namespace jQueryTrainingFileServer
+{
+    public class FileServerStartup
+    {
+        static ILog logger = LogManager.GetLogger("FileServerStartup");
+
+        public void Configuration(IAppBuilder appBuilder)
+        {
+            string siteDirectory = String.Empty;
+
+            // Serves the folder two levels above the working directory, so the program must be
+            // started from its build output folder for the site root to be right.
+            siteDirectory = Directory.GetParent(Environment.CurrentDirectory).Parent.FullName;
+
+            logger.InfoFormat("File Server Target Directory: {0}", siteDirectory);
+            siteDirectory = TransformPath(siteDirectory);
+            logger.InfoFormat("File Server Transformed Directory: {0}", siteDirectory);
+
+            appBuilder.UseFileServer(new FileServerOptions
+            {
+                FileSystem = new PhysicalFileSystem(siteDirectory),
+                EnableDefaultFiles = true,
+                EnableDirectoryBrowsing = true
+            });            
+        }
+
+        private string TransformPath(string path)
+        {
+            string retVal = path;
+
+            char currentDirectoryDrive = Char.ToUpper(Environment.CurrentDirectory[0]);
+            char pathDrive = Char.ToUpper(path[0]);
+
+            // The drive letter is dropped below, so a path on another drive would resolve against
+            // the wrong drive.
+            if (pathDrive != currentDirectoryDrive)
+            {
+                throw new Exception("The target path must be on the same drive as the file server application.");
+            }
+
+            // Strips the "X:" prefix and uses forward slashes, e.g. "C:\Site\Pages" becomes
+            // "/Site/Pages".
+            retVal = path.Substring(2)
+                         .Replace("\\", "/");
+
+            return retVal;
+        }
+    }
+}
