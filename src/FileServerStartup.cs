@@ -45,9 +45,9 @@ namespace jQueryTrainingFileServer
                 throw new Exception("The target path must be on the same drive as the file server application.");
             }
 
-            // Strips the "X:" prefix and uses forward slashes, e.g. "C:\Site\Pages" becomes
-            // "/Site/Pages".
-            retVal = path.Substring(2)
+            // Strips the drive ("X:") of the path's root, if it has one, and uses forward slashes,
+            // e.g. "C:\Site\Pages" becomes "/Site/Pages" and "/Site/Pages" stays as it is.
+            retVal = path.Substring(Path.GetPathRoot(path).TrimEnd(Path.DirectorySeparatorChar).Length)
                          .Replace("\\", "/");
 
             return retVal;
