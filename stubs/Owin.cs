@@ -1,6 +1,5 @@
-// Stand-in for the OWIN packages (Owin, Microsoft.Owin.Hosting, Microsoft.Owin.Host.HttpListener,
-// Microsoft.Owin.StaticFiles, Microsoft.Owin.FileSystems), which NuGet does not serve here. It holds
-// only the members this program calls, and serves the files with System.Net.HttpListener.
+// Stand-in for the OWIN packages, which NuGet does not serve here: only the members this program
+// calls, serving with System.Net.HttpListener.
 using Microsoft.Owin.FileSystems;
 using Microsoft.Owin.StaticFiles;
 using Owin;
@@ -16,7 +15,7 @@ namespace Owin
 {
     public interface IAppBuilder
     {
-        void Use(Action<HttpListenerContext> handler);
+        Action<HttpListenerContext> Handler { get; set; }
     }
 
     public static class FileServerExtensions
@@ -25,19 +24,17 @@ namespace Owin
 
         public static IAppBuilder UseFileServer(this IAppBuilder builder, FileServerOptions options)
         {
-            builder.Use(context => Serve(options, context));
+            builder.Handler = context => Serve(options, context);
             return builder;
         }
 
         static void Serve(FileServerOptions options, HttpListenerContext context)
         {
-            string root = options.FileSystem.Root.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string requestPath = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
-            string path = Path.GetFullPath(Path.Combine(root, requestPath.TrimStart('/')));
-            bool inSite = (path + Path.DirectorySeparatorChar).StartsWith(root);
+            string path = Path.Combine(options.FileSystem.Root, requestPath.TrimStart('/'));
             HttpListenerResponse response = context.Response;
 
-            if (inSite && Directory.Exists(path))
+            if (Directory.Exists(path))
             {
                 if (!requestPath.EndsWith("/"))
                 {
@@ -45,42 +42,29 @@ namespace Owin
                     return;
                 }
 
-                string defaultFile = options.EnableDefaultFiles
-                    ? DefaultFileNames.Select(name => Path.Combine(path, name)).FirstOrDefault(File.Exists)
-                    : null;
-                if (defaultFile != null)
+                string defaultFile = DefaultFileNames.Select(name => Path.Combine(path, name)).FirstOrDefault(File.Exists);
+                if (options.EnableDefaultFiles && defaultFile != null)
                 {
                     path = defaultFile;
                 }
                 else if (options.EnableDirectoryBrowsing)
                 {
-                    StringBuilder html = new StringBuilder("<html><body><h1>" + WebUtility.HtmlEncode(requestPath) + "</h1><ul>");
-                    foreach (string entry in Directory.GetFileSystemEntries(path).OrderBy(entry => entry))
-                    {
-                        string name = Path.GetFileName(entry);
-                        string slash = Directory.Exists(entry) ? "/" : "";
-                        html.AppendFormat("<li><a href=\"{0}{1}\">{2}{1}</a></li>", Uri.EscapeDataString(name), slash, WebUtility.HtmlEncode(name));
-                    }
-                    html.Append("</ul></body></html>");
-                    Write(response, "text/html; charset=utf-8", Encoding.UTF8.GetBytes(html.ToString()));
+                    string links = String.Concat(Directory.GetFileSystemEntries(path).OrderBy(entry => entry).Select(entry =>
+                        String.Format("<a href=\"{0}{1}\">{0}{1}</a><br>", Uri.EscapeDataString(Path.GetFileName(entry)), Directory.Exists(entry) ? "/" : "")));
+                    response.ContentType = "text/html; charset=utf-8";
+                    response.Close(Encoding.UTF8.GetBytes("<html><body>" + links + "</body></html>"), true);
                     return;
                 }
             }
 
-            if (!inSite || !File.Exists(path))
+            if (!File.Exists(path))
             {
                 response.StatusCode = 404;
                 return;
             }
 
-            Write(response, MimeMapping.GetMimeMapping(path), File.ReadAllBytes(path));
-        }
-
-        static void Write(HttpListenerResponse response, string contentType, byte[] body)
-        {
-            response.ContentType = contentType;
-            response.ContentLength64 = body.Length;
-            response.OutputStream.Write(body, 0, body.Length);
+            response.ContentType = MimeMapping.GetMimeMapping(path);
+            response.Close(File.ReadAllBytes(path), true);
         }
     }
 }
@@ -93,10 +77,10 @@ namespace Microsoft.Owin.FileSystems
         {
             if (!Directory.Exists(root))
             {
-                throw new DirectoryNotFoundException("The site directory was not found: " + root);
+                throw new DirectoryNotFoundException(root);
             }
 
-            Root = Path.GetFullPath(root);
+            Root = root;
         }
 
         public string Root { get; private set; }
@@ -108,9 +92,7 @@ namespace Microsoft.Owin.StaticFiles
     public class FileServerOptions
     {
         public PhysicalFileSystem FileSystem { get; set; }
-
         public bool EnableDefaultFiles { get; set; }
-
         public bool EnableDirectoryBrowsing { get; set; }
     }
 }
@@ -122,8 +104,7 @@ namespace Microsoft.Owin.Hosting
         public static IDisposable Start<TStartup>(string url)
         {
             AppBuilder app = new AppBuilder();
-            object startup = Activator.CreateInstance(typeof(TStartup));
-            typeof(TStartup).GetMethod("Configuration").Invoke(startup, new object[] { app });
+            typeof(TStartup).GetMethod("Configuration").Invoke(Activator.CreateInstance<TStartup>(), new object[] { app });
 
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(url + "/");
@@ -131,19 +112,18 @@ namespace Microsoft.Owin.Hosting
 
             new Thread(() =>
             {
-                while (true)
+                while (listener.IsListening)
                 {
-                    HttpListenerContext context;
                     try
                     {
-                        context = listener.GetContext();
+                        HttpListenerContext context = listener.GetContext();
+                        app.Handler(context);
+                        context.Response.Close();
                     }
                     catch (Exception)
                     {
-                        return; // the listener was stopped
+                        // the listener was stopped, or the client went away
                     }
-
-                    ThreadPool.QueueUserWorkItem(state => app.Handle(context));
                 }
             }) { IsBackground = true }.Start();
 
@@ -152,25 +132,7 @@ namespace Microsoft.Owin.Hosting
 
         class AppBuilder : IAppBuilder
         {
-            Action<HttpListenerContext> handler = context => context.Response.StatusCode = 404;
-
-            public void Use(Action<HttpListenerContext> handler)
-            {
-                this.handler = handler;
-            }
-
-            public void Handle(HttpListenerContext context)
-            {
-                try
-                {
-                    handler(context);
-                    context.Response.Close();
-                }
-                catch (Exception)
-                {
-                    context.Response.Abort(); // the client went away
-                }
-            }
+            public Action<HttpListenerContext> Handler { get; set; }
         }
     }
 }
