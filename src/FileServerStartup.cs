@@ -13,11 +13,9 @@ namespace jQueryTrainingFileServer
 
         public void Configuration(IAppBuilder appBuilder)
         {
-            string siteDirectory = String.Empty;
-
             // Serves the folder two levels above the working directory, so the program must be
             // started from its build output folder for the site root to be right.
-            siteDirectory = Directory.GetParent(Environment.CurrentDirectory).Parent.FullName;
+            string siteDirectory = Directory.GetParent(Environment.CurrentDirectory).Parent.FullName;
 
             logger.InfoFormat("File Server Target Directory: {0}", siteDirectory);
             siteDirectory = TransformPath(siteDirectory);
@@ -33,8 +31,6 @@ namespace jQueryTrainingFileServer
 
         private string TransformPath(string path)
         {
-            string retVal = path;
-
             char currentDirectoryDrive = Char.ToUpper(Environment.CurrentDirectory[0]);
             char pathDrive = Char.ToUpper(path[0]);
 
@@ -47,10 +43,8 @@ namespace jQueryTrainingFileServer
 
             // Strips the drive ("X:") of the path's root, if it has one, and uses forward slashes,
             // e.g. "C:\Site\Pages" becomes "/Site/Pages" and "/Site/Pages" stays as it is.
-            retVal = path.Substring(Path.GetPathRoot(path).TrimEnd(Path.DirectorySeparatorChar).Length)
-                         .Replace("\\", "/");
-
-            return retVal;
+            return path.Substring(Path.GetPathRoot(path).TrimEnd(Path.DirectorySeparatorChar).Length)
+                       .Replace("\\", "/");
         }
     }
 }
